@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using VocomDevices.LocateDllApi.Constants;
+
+namespace VocomDevices
+{
+    /// <summary>
+    /// Serial number comparer used for sorting Lists using IEqualityComparer
+    /// </summary>
+    public class DeviceSerialNumberComparer : IEqualityComparer<Device>
+    {
+        public bool Equals(Device x, Device y)
+        {
+            return VocomDefines.IsNullOrEmpty(x) ? false : object.Equals(x.SerialNumber, y?.SerialNumber);
+        }
+
+        public int GetHashCode(Device device)
+        {
+            return device.GetHashCode();
+        }
+    }
+}
