@@ -64,7 +64,7 @@ namespace VocomDevices
 
         private readonly UpdateItem updateProgress = new UpdateItem();
 
-        private static readonly Device __mUnknownDevice = new Device(unknown: true, transient: false);
+        private static readonly Device __mUnknownDevice = new Device(isUnknown: true, isShadow: false);
 
         public Device CurrentDevice { get; private set; } = __mUnknownDevice;
 
@@ -162,7 +162,7 @@ namespace VocomDevices
 
         private readonly Dictionary<string, Device> mDevices = new Dictionary<string, Device>();
 
-        private readonly Device __mSelectedDevice = new Device(unknown: false, transient: true);
+        private readonly Device __mSelectedDevice = new Device(isUnknown: false, isShadow: true);
 
         public List<Device> GetDevices()
         {

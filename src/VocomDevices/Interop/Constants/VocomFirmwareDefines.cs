@@ -2,7 +2,7 @@ namespace VocomDevices.LocateDllApi.Constants
 {
     using System;
     using System.Linq;
-    using static VocomDevices.VocomInterface;
+    using VocomInterface;
 
     public static class VocomFirmwareDefines
     {

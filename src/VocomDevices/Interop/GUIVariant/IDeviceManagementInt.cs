@@ -2,8 +2,8 @@ namespace VocomDevices
 {
     using System;
     using System.Threading.Tasks;
-    using static VocomDevices.VocomInterface;
-    using static VocomDevices.VocomInterface.Data;
+    using VocomInterface;
+    using VocomInterface.Data;
 
     public interface IDeviceManagementInt
     {

@@ -1,7 +1,7 @@
 namespace VocomDevices
 {
-    using static VocomInterface;
-    using static VocomInterface.Data;
+    using VocomInterface;
+    using VocomInterface.Data;
 
     public interface IDeviceMulticast
     {
