@@ -1,0 +1,9 @@
+namespace VocomInterface
+{
+    /// <summary>
+    /// Marks the model of one interface unit.
+    /// </summary>
+    public interface IDevice
+    {
+    }
+}
