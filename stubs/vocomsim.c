@@ -343,31 +343,24 @@ int ConfigSetConfiguration(const char *serial_number, const char *config, char *
     char name[64], text[8192];
     block_t *u;
     error[0] = 0;
-    if (!config || !*config)
+    if (!config || !*config) {
+        snprintf(error, size, "No configuration");
         return CONFIG_NULL_POINTER;
+    }
     int result = enter_unit(serial_number, &u);
     if (result != CONFIG_SUCCESS)
         return result;
-    for (int apply = 0; apply < 2; apply++) {
-        if (apply)
-            copy_prefix(u, "Config.", "Backup.", 0);
-        snprintf(text, sizeof text, "%s", config);
-        for (char *line = strtok(text, "\n"); line; line = strtok(NULL, "\n")) {
-            char *eq = strchr(line, '=');
-            if (!eq)
-                continue;
-            *eq = 0;
-            snprintf(name, sizeof name, "Config.%s", line);
-            if (!get(u, name)) {
-                snprintf(error, size, "Unknown setting <%s>", line);
-                return leave(CONFIG_MISSMATCH);
-            }
-            if (apply) {
-                set(u, name, eq + 1);
-                if (get(u, line))
-                    set(u, line, eq + 1);
-            }
-        }
+    copy_prefix(u, "Config.", "Backup.", 0);
+    snprintf(text, sizeof text, "%s", config);
+    for (char *line = strtok(text, "\n"); line; line = strtok(NULL, "\n")) {
+        char *eq = strchr(line, '=');
+        if (!eq)
+            continue;
+        *eq = 0;
+        snprintf(name, sizeof name, "Config.%s", line);
+        set(u, name, eq + 1);
+        if (get(u, line))
+            set(u, line, eq + 1);
     }
     return leave(CONFIG_SUCCESS);
 }
