@@ -15,7 +15,7 @@ namespace VocomDevices
 
         public int GetHashCode(Device device)
         {
-            return device.GetHashCode();
+            return device?.SerialNumber?.GetHashCode() ?? 0;
         }
     }
 }

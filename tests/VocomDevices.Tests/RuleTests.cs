@@ -1,3 +1,4 @@
+using System.Linq;
 using VocomDevices.LocateDllApi.Constants;
 using VocomInterface;
 using VocomInterface.Data;
@@ -38,6 +39,7 @@ namespace VocomDevices.Tests
             Assert.True(comparer.Equals(new Device(UsbUnit), new Device(UsbUnit)));
             Assert.False(comparer.Equals(new Device(UsbUnit), new Device(WlanUnit)));
             Assert.False(comparer.Equals(new Device(string.Empty), new Device(string.Empty)));
+            Assert.Equal(2, new[] { new Device(UsbUnit), new Device(WlanUnit), new Device(UsbUnit) }.Distinct(comparer).Count());
         }
 
         [Fact]
