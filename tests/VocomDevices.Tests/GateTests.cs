@@ -27,9 +27,9 @@ namespace VocomDevices.Tests
         }
 
         [Fact]
-        public void DiscoveryFindsTheUnitsAndDropsThoseThatStopAnswering()
+        public void DiscoveryFindsTheSampleUnitsAndDropsThoseThatStopAnswering()
         {
-            var gate = NewGate(Units, "USBResponseValidTime", 300);
+            var gate = NewGate(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "units.txt")), "USBResponseValidTime", 300);
             var listChanges = 0;
             var cycles = 0;
             gate.DeviceListChanged += (sender, e) => listChanges++;
@@ -40,6 +40,7 @@ namespace VocomDevices.Tests
             Assert.Equal(1, listChanges);
             Assert.Equal(new[] { UsbUnit, WlanUnit, OtherUnit }, gate.GetDevices().Select(device => device.SerialNumber));
             Assert.Equal(Variant.Vocom3WB, gate.GetDevice(WlanUnit).Variant);
+            Assert.NotEqual(Guid.Empty, gate.GetDevice(UsbUnit).IPv6InterfaceGuid);
             Assert.Null(gate.GetDevice(string.Empty));
 
             SetUnits(string.Empty);
