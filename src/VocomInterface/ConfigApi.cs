@@ -90,9 +90,7 @@ namespace VocomInterface
 
         public ConfigApiResult GetConfiguration(ConnectionItem endPoint, out DeviceConfig deviceConfig)
         {
-            var result = GetText(getConfiguration, endPoint, out var text);
-            deviceConfig = result == ConfigApiResult.Success ? NativeText.Parse<DeviceConfig>(text) : null;
-            return result;
+            return GetParsed(getConfiguration, endPoint, out deviceConfig);
         }
 
         public ConfigApiResult SetConfiguration(ConnectionItem endPoint, DeviceConfig deviceConfig, out string sharedErrorString)
@@ -105,9 +103,7 @@ namespace VocomInterface
 
         public ConfigApiResult GetBackupConfiguration(ConnectionItem endPoint, out DeviceConfig deviceConfig)
         {
-            var result = GetText(getBackupConfiguration, endPoint, out var text);
-            deviceConfig = result == ConfigApiResult.Success ? NativeText.Parse<DeviceConfig>(text) : null;
-            return result;
+            return GetParsed(getBackupConfiguration, endPoint, out deviceConfig);
         }
 
         public ConfigApiResult SetCertificate(ConnectionItem endPoint, string certificateFile, string certificatePassword)
@@ -152,9 +148,7 @@ namespace VocomInterface
 
         public ConfigApiResult GetDeviceStatus(ConnectionItem endPoint, out DeviceStatus deviceStatus)
         {
-            var result = GetText(getDeviceStatus, endPoint, out var text);
-            deviceStatus = result == ConfigApiResult.Success ? NativeText.Parse<DeviceStatus>(text) : null;
-            return result;
+            return GetParsed(getDeviceStatus, endPoint, out deviceStatus);
         }
 
         public ConfigApiResult ClearErrorMemory(ConnectionItem endPoint)
@@ -193,6 +187,13 @@ namespace VocomInterface
             ProgressCallback progress = text => callback(text) ? 1 : 0;
             var result = Call(() => call(endPoint?.SerialNumber, package, progress));
             GC.KeepAlive(progress);
+            return result;
+        }
+
+        private ConfigApiResult GetParsed<T>(NameTextOut call, ConnectionItem endPoint, out T value) where T : class, new()
+        {
+            var result = GetText(call, endPoint, out var text);
+            value = result == ConfigApiResult.Success ? NativeText.Parse<T>(text) : null;
             return result;
         }
 
