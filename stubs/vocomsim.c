@@ -9,6 +9,7 @@
  * (X also listed where the unit has it), Backup.X the configuration before the last change,
  * Sim.RebootTime the milliseconds a reboot keeps the unit off the list (1000), Sim.WiFi the networks
  * it sees, Sim.CountryCode and Sim.Certificate what was set.
+ * A firmware package is a zip whose VERSION_INFO entry (stored or deflated) has the line APP=<version>:<file>.
  * A unit on WLAN paired to another tester (IsPaired=Other) refuses the config calls while the pairing check is on.
  */
 #include <pthread.h>
@@ -16,6 +17,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <time.h>
+#include <zlib.h>
 
 /* LocateApiResult */
 #define LOCATE_SUCCESS 0
@@ -471,7 +473,47 @@ int ConfigGetAvailableWiFi(const char *serial_number, char *buffer, int size)
     return get_value(serial_number, "Sim.WiFi", CONFIG_MISSING, buffer, size);
 }
 
-/* Reads the APP version of a package (its VERSION_INFO line APP=<version>:<file>); 0 when it has none. */
+static unsigned le(const unsigned char *p, int bytes)
+{
+    unsigned value = 0;
+    while (bytes--)
+        value = value << 8 | p[bytes];
+    return value;
+}
+
+/* The VERSION_INFO entry of a zip (stored or deflated), as a string to free; NULL when there is none. */
+static char *version_info(const unsigned char *zip, size_t length)
+{
+    if (length < 22)
+        return NULL;
+    size_t end = length - 22, cd;
+    while (end > 0 && le(zip + end, 4) != 0x06054b50)
+        end--;
+    if (le(zip + end, 4) != 0x06054b50)
+        return NULL;
+    for (cd = le(zip + end + 16, 4); cd + 46 <= end && le(zip + cd, 4) == 0x02014b50;
+         cd += 46 + le(zip + cd + 28, 2) + le(zip + cd + 30, 2) + le(zip + cd + 32, 2)) {
+        unsigned method = le(zip + cd + 10, 2), packed = le(zip + cd + 20, 4), size = le(zip + cd + 24, 4);
+        size_t local = le(zip + cd + 42, 4), data;
+        if (le(zip + cd + 28, 2) != 12 || memcmp(zip + cd + 46, "VERSION_INFO", 12) != 0 || local + 30 > length)
+            continue;
+        data = local + 30 + le(zip + local + 26, 2) + le(zip + local + 28, 2);
+        if (data + packed > length || (method != 0 && method != 8))
+            return NULL;
+        char *text = calloc(size + 1, 1);
+        z_stream stream = { .next_in = (unsigned char *)zip + data, .avail_in = packed, .next_out = (unsigned char *)text, .avail_out = size };
+        if (method == 0)
+            memcpy(text, zip + data, packed < size ? packed : size);
+        else if (inflateInit2(&stream, -MAX_WBITS) == Z_OK) {
+            inflate(&stream, Z_FINISH);
+            inflateEnd(&stream);
+        }
+        return text;
+    }
+    return NULL;
+}
+
+/* Reads the APP version of a package zip (its VERSION_INFO line APP=<version>:<file>); 0 when it has none. */
 static int package_version(const char *package, char *version, size_t size)
 {
     FILE *f = fopen(package, "rb");
@@ -480,16 +522,15 @@ static int package_version(const char *package, char *version, size_t size)
     fseek(f, 0, SEEK_END);
     long length = ftell(f);
     rewind(f);
-    char *data = calloc(length + 1, 1);
+    unsigned char *data = malloc(length + 1);
     size_t read = fread(data, 1, length, f);
     fclose(f);
+    char *text = version_info(data, read);
     version[0] = 0;
-    for (size_t i = 0; i + 4 < read && !version[0]; i++) {
-        if (memcmp(data + i, "APP=", 4) == 0) {
-            size_t n = strcspn(data + i + 4, ":\r\n");
-            snprintf(version, size, "%.*s", (int)(n < size ? n : size - 1), data + i + 4);
-        }
-    }
+    for (char *line = text ? strtok(text, "\r\n") : NULL; line && !version[0]; line = strtok(NULL, "\r\n"))
+        if (strncmp(line, "APP=", 4) == 0)
+            snprintf(version, size, "%.*s", (int)strcspn(line + 4, ":"), line + 4);
+    free(text);
     free(data);
     return version[0] != 0;
 }

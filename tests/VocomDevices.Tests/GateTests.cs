@@ -276,8 +276,8 @@ namespace VocomDevices.Tests
         public void FirmwareUpdateSetsConfigDefaultsFirstAndReportsProgress()
         {
             var gate = ListedGate();
-            var package = Path.GetTempFileName();
-            File.WriteAllText(package, "BOOT=2016.03:u-boot.bin\nAPP=4.1.0:app.tar.gz\n");
+            var app = PackageTests.GZip(PackageTests.TarOf(("diag/Firmware/sf2-31.00.66.bin", "sf2")));
+            var package = PackageTests.ZipOf("BOOT=2016.03:u-boot.bin\nAPP=4.1.0:app.tar.gz\n", app);
 
             Assert.Equal(ConfigApiResult.Success, gate.RunDeviceUpdate(UsbUnit, package));
             Assert.Equal(ConfigApiResult.CompleteReceived, gate.GetDeviceUpdateProgress(UsbUnit, out var state, out var progress));
@@ -298,6 +298,10 @@ namespace VocomDevices.Tests
             Assert.False(gate.GetDevice(WlanUnit).IsUpdate);
 
             Assert.Equal(ConfigApiResult.Missing, gate.RunDeviceUpdate(WlanUnit, package + ".none"));
+            var text = Path.GetTempFileName();
+            File.WriteAllText(text, "APP=4.2.0:app.tar.gz\n");
+            Assert.Equal(ConfigApiResult.NoPackagesInformation, gate.RunDeviceUpdate(WlanUnit, text));
+            Assert.Equal(ConfigApiResult.NoPackagesInformation, gate.RunDeviceUpdate(WlanUnit, PackageTests.ZipOf(null, app)));
         }
 
         [Fact]

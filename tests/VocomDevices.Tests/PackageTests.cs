@@ -14,7 +14,7 @@ namespace VocomDevices.Tests
     /// </summary>
     public class PackageTests
     {
-        private static byte[] TarOf(params (string Name, string Content)[] entries)
+        internal static byte[] TarOf(params (string Name, string Content)[] entries)
         {
             var tar = new MemoryStream();
 
@@ -34,7 +34,7 @@ namespace VocomDevices.Tests
             return tar.ToArray();
         }
 
-        private static byte[] GZip(byte[] data)
+        internal static byte[] GZip(byte[] data)
         {
             var packed = new MemoryStream();
 
@@ -44,7 +44,7 @@ namespace VocomDevices.Tests
             return packed.ToArray();
         }
 
-        private static string ZipOf(string versionInfo, byte[] app)
+        internal static string ZipOf(string versionInfo, byte[] app)
         {
             var path = Path.GetTempFileName();
             File.Delete(path);
