@@ -93,11 +93,16 @@ static void append(char *buffer, int size, const char *name, const char *value)
         snprintf(buffer + used, size - used, "%s=%s\n", name, value);
 }
 
-/* Copies the pairs named from.X to to.X; with list, also to X where the block has X. */
+/* Replaces the pairs named to.X with copies of from.X; with list, also copies to X where the block has X. */
 static void copy_prefix(block_t *b, const char *from, const char *to, int list)
 {
     char name[64];
     size_t n = strlen(from);
+    int kept = 0;
+    for (int i = 0; i < b->count; i++)
+        if (strncmp(b->pairs[i].name, to, strlen(to)) != 0)
+            b->pairs[kept++] = b->pairs[i];
+    b->count = kept;
     for (int i = 0; i < b->count; i++) {
         if (strncmp(b->pairs[i].name, from, n) != 0)
             continue;

@@ -226,6 +226,7 @@ namespace VocomDevices.Tests
             gate.GetDeviceConfiguration(UsbUnit, out var original);
             var changed = (DeviceConfig)original.Clone();
             changed.DeviceName = "Renamed";
+            changed.IPv4Enable = true;
             gate.SetDeviceConfiguration(UsbUnit, changed);
 
             Assert.Equal(ConfigApiResult.Success, gate.SetFactoryDefaults(UsbUnit));
