@@ -33,7 +33,7 @@ namespace VocomDevices
                 PairingState = this.PairingState,
                 HasDevice = this.HasDevice,
                 WLANCountryCode = this.WLANCountryCode,
-                DeviceConfig = (DeviceConfig)this.DeviceConfig.Clone()
+                DeviceConfig = (DeviceConfig)this.DeviceConfig?.Clone()
             };
         }
 
@@ -72,10 +72,7 @@ namespace VocomDevices
         public override int GetHashCode()
         {
             int ret = (this.SerialNumber?.GetHashCode() ?? 0);
-            ret = (ret * 397) ^ this.CanExecute.GetHashCode();
-            ret = (ret * 397) ^ this.PairingState.GetHashCode();
-            ret = (ret * 397) ^ this.HasDevice.GetHashCode();
-            ret = (ret * 397) ^ this.WLANCountryCode.GetHashCode();
+            ret = (ret * 397) ^ (this.WLANCountryCode?.GetHashCode() ?? 0);
             ret = (ret * 397) ^ (this.DeviceConfig?.GetHashCode() ?? 0);
             return ret;
         }

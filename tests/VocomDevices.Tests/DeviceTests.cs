@@ -129,6 +129,11 @@ namespace VocomDevices.Tests
             clone.DeviceConfig.UpdateFrequency = 500U;
             Assert.NotEqual(item, clone);
             Assert.False(item.Equals(null));
+
+            var otherState = new DeviceConfigurationItem { SerialNumber = UsbUnit, PairingState = PairingType.Paired, HasDevice = true, WLANCountryCode = "DE", DeviceConfig = item.DeviceConfig };
+            Assert.Equal(item, otherState);
+            Assert.Equal(item.GetHashCode(), otherState.GetHashCode());
+            Assert.Null(((DeviceConfigurationItem)new DeviceConfigurationItem().Clone()).DeviceConfig);
         }
     }
 }
