@@ -58,7 +58,7 @@ namespace VocomViewModel
         {
             base.NotifyPropertyChanged(args);
 
-            if (controlled != null && controlled.TryGetValue(args.PropertyName, out var propertyNames))
+            if (controlled != null && args.PropertyName != null && controlled.TryGetValue(args.PropertyName, out var propertyNames))
                 foreach (var propertyName in propertyNames)
                     NotifyPropertyChanged(new PropertyChangedEventArgs(propertyName));
         }

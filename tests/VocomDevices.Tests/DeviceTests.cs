@@ -51,6 +51,9 @@ namespace VocomDevices.Tests
             notifier.ResumePropertyChanged();
             Assert.Empty(raised);
             Assert.Equal(51, device.Temperature);
+
+            device.ForceNotifyPropertyChanged(null);
+            Assert.Null(raised.Single().PropertyName);
         }
 
         [Fact]
