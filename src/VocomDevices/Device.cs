@@ -574,6 +574,8 @@ namespace VocomDevices
         FirmwareType = presentDevice.FirmwareType;
         TestFirmwareType = presentDevice.TestFirmwareType;
         TpmPresent = presentDevice.TpmPresent;
+        LastTimeSync = presentDevice.LastTimeSync;
+        IsStandard = presentDevice.IsStandard;
       }
     }
 
