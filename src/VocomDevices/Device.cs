@@ -622,6 +622,9 @@ namespace VocomDevices
       TestFirmwareType = FirmwareTest.Unknown;
       TpmPresent = false;
       LastTimeSync = System.DateTime.MinValue;
+      CurrentWlanQuality = WlanQuality.Unknown;
+      CurrentVbatQuality = BatteryQuality.Unknown;
+      IsStandard = false;
       ClearDeviceStatus();
     }
 
