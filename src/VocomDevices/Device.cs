@@ -757,6 +757,8 @@ namespace VocomDevices
     /// <returns>NULL if SerialNumber is different, TRUE if specific value is different and FALSE if no significant changes exist</returns>
     public bool? HasDynamicDataChanged(Device presentDevice)
     {
+      if (!SerialNumber.Equals(presentDevice.SerialNumber))
+        return null;
       if (Kl30mV != presentDevice.Kl30mV)
         return true;
       if (Kl15mV != presentDevice.Kl15mV)
