@@ -135,8 +135,8 @@ namespace VocomDevices
 
                 if (device != null)
                 {
-                    if (CurrentDevice.NumericSerialNumber != __mSelectedDevice.NumericSerialNumber)
-                        Logger.Info(CurrentDevice.SerialNumber + " -> " + __mSelectedDevice.SerialNumber);
+                    if (CurrentDevice.NumericSerialNumber != device.NumericSerialNumber)
+                        Logger.Info(CurrentDevice.SerialNumber + " -> " + device.SerialNumber);
 
                     __mSelectedDevice.DeepCopy(device);
 
@@ -348,9 +348,7 @@ namespace VocomDevices
             {
                 foreach (var deviceNumber in deviceNumbers)
                 {
-                    result = GetDeviceMappingItem(deviceNumber, out var initInformationItem);
-
-                    if (result == LocateApiResult.Success && initInformationItem.Object == serialNumber)
+                    if (GetDeviceMappingItem(deviceNumber, out var initInformationItem) == LocateApiResult.Success && initInformationItem.Object == serialNumber)
                     {
                         initInformationItem.Name = name;
 
