@@ -44,6 +44,7 @@ namespace VocomDevices.LocateDllApi.Constants
             }
             catch (Exception)
             {
+                isIncompatible = true;
             }
 
             return isIncompatible;
