@@ -10,7 +10,7 @@ namespace VocomDevices
     {
         public bool Equals(Device x, Device y)
         {
-            return VocomDefines.IsNullOrEmpty(x) ? false : object.Equals(x.SerialNumber, y?.SerialNumber);
+            return ReferenceEquals(x, y) || (VocomDefines.IsNullOrEmpty(x) ? false : object.Equals(x.SerialNumber, y?.SerialNumber));
         }
 
         public int GetHashCode(Device device)
