@@ -76,7 +76,15 @@ namespace VocomDevices.Example
             foreach (var device in gate.GetDevices())
                 Console.WriteLine($"{device.SerialNumber} {device.VariantName} <{device.Name}> {device.ConnectionType} {device.State} {device.PairingState}: KL30 {device.BatteryVoltage} V, {device.Temperature} °C, SF2 {device.Sf2FirmwareVersion}");
 
-            var serialNumber = gate.GetDevices()[0].SerialNumber;
+            var devices = gate.GetDevices();
+            if (devices.Count == 0)
+            {
+                Console.WriteLine("No units found");
+                gate.Stop();
+                return;
+            }
+
+            var serialNumber = devices[0].SerialNumber;
             gate.SelectDevice(serialNumber);
             Console.WriteLine($"Selected: {gate.CurrentDevice.SerialNumber} <{gate.CurrentDevice.Name}>");
             Console.WriteLine($"Status: {gate.GetDeviceStatus(gate.GetDevice(serialNumber))}, KL15 {gate.GetDevice(serialNumber).Kl15V} V");
