@@ -73,10 +73,10 @@ namespace VocomDevices.Example
             found.WaitOne(10000);
             Thread.Sleep(500);
 
-            foreach (var device in gate.GetDevices())
+            var devices = gate.GetDevices();
+            foreach (var device in devices)
                 Console.WriteLine($"{device.SerialNumber} {device.VariantName} <{device.Name}> {device.ConnectionType} {device.State} {device.PairingState}: KL30 {device.BatteryVoltage} V, {device.Temperature} °C, SF2 {device.Sf2FirmwareVersion}");
 
-            var devices = gate.GetDevices();
             if (devices.Count == 0)
             {
                 Console.WriteLine("No units found");
