@@ -60,17 +60,17 @@ namespace VocomDevices
 
         private Thread mUpdateDeviceListThread;
 
-        private bool mUpdateTDeviceListerminate;
+        private bool mUpdateDeviceListTerminate;
 
         private readonly UpdateItem updateProgress = new UpdateItem();
 
-        private static readonly Device __mUnknownDevice = new Device(isUnknown: true, isShadow: false);
+        private static readonly Device mUnknownDevice = new Device(isUnknown: true, isShadow: false);
 
-        public Device CurrentDevice { get; private set; } = __mUnknownDevice;
+        public Device CurrentDevice { get; private set; } = mUnknownDevice;
 
-        public bool IsUnknownDevice => CurrentDevice == __mUnknownDevice;
+        public bool IsUnknownDevice => CurrentDevice == mUnknownDevice;
 
-        public Device UnknownDevice => __mUnknownDevice;
+        public Device UnknownDevice => mUnknownDevice;
 
         public bool AutoGetStatus { get; private set; } = true;
 
@@ -78,7 +78,7 @@ namespace VocomDevices
         {
             Device.LangResources = deviceLangResources;
 
-            __mUnknownDevice.Name = deviceLangResources.MsgNoDeviceAvailable;
+            mUnknownDevice.Name = deviceLangResources.MsgNoDeviceAvailable;
 
             locateApi = new LocateApi(Vocom2Registry.LocateDll);
 
@@ -103,7 +103,7 @@ namespace VocomDevices
                 AutoGetStatus = autoGetStatus;
 
                 mUpdateDeviceListThread = new Thread(UpdateDeviceListThreadWorkHorse);
-                mUpdateTDeviceListerminate = false;
+                mUpdateDeviceListTerminate = false;
                 mUpdateDeviceListThread.Start();
             }
         }
@@ -112,7 +112,7 @@ namespace VocomDevices
         {
             Logger.Debug($"{nameof(Vocom2DeviceGate)}.Stop()");
 
-            mUpdateTDeviceListerminate = true;
+            mUpdateDeviceListTerminate = true;
             mUpdateDeviceListThread?.Join();
             mUpdateDeviceListThread = null;
         }
@@ -138,15 +138,15 @@ namespace VocomDevices
                     if (CurrentDevice.NumericSerialNumber != device.NumericSerialNumber)
                         Logger.Info(CurrentDevice.SerialNumber + " -> " + device.SerialNumber);
 
-                    __mSelectedDevice.DeepCopy(device);
+                    mSelectedDevice.DeepCopy(device);
 
-                    CurrentDevice = __mSelectedDevice;
+                    CurrentDevice = mSelectedDevice;
                 }
                 else
                 {
                     Logger.Warning(DictionaryKey + " not found");
 
-                    CurrentDevice = __mUnknownDevice;
+                    CurrentDevice = mUnknownDevice;
                 }
             }
 
@@ -162,7 +162,7 @@ namespace VocomDevices
 
         private readonly Dictionary<string, Device> mDevices = new Dictionary<string, Device>();
 
-        private readonly Device __mSelectedDevice = new Device(isUnknown: false, isShadow: true);
+        private readonly Device mSelectedDevice = new Device(isUnknown: false, isShadow: true);
 
         public List<Device> GetDevices()
         {
@@ -204,7 +204,7 @@ namespace VocomDevices
                     device.IsPreferredDevice = preferredDevice.IsSet && device.NumericSerialNumber == preferredDevice.SerialNumber;
             }
 
-            if (mUpdateTDeviceListerminate)
+            if (mUpdateDeviceListTerminate)
                 return 0;
 
             var devices = GetDevices();
@@ -215,7 +215,7 @@ namespace VocomDevices
                 {
                     try
                     {
-                        if (!device.ContainsMulticast2 && !mUpdateTDeviceListerminate && !device.IsTransient)
+                        if (!device.ContainsMulticast2 && !mUpdateDeviceListTerminate && !device.IsTransient)
                         {
                             if (device.GetDeviceStatusTask?.Status != TaskStatus.Running)
                                 device.GetDeviceStatusTask = Task.Run(() => GetDeviceStatus(device));
@@ -229,7 +229,7 @@ namespace VocomDevices
                 mLastStatusUpdateTime = DateTime.Now;
             }
 
-            if (mUpdateTDeviceListerminate)
+            if (mUpdateDeviceListTerminate)
                 return 0;
 
             lock (managedDeviceListLock)
@@ -245,7 +245,7 @@ namespace VocomDevices
                 {
                     if (currentDevice != null && CurrentDevice.HasChanged(currentDevice) == true)
                     {
-                        __mSelectedDevice.DeepCopy(currentDevice);
+                        mSelectedDevice.DeepCopy(currentDevice);
                         deviceChanged = true;
                     }
 
@@ -256,7 +256,7 @@ namespace VocomDevices
                 oldCount = mDevices.Count;
             }
 
-            if (mUpdateTDeviceListerminate)
+            if (mUpdateDeviceListTerminate)
                 return 0;
 
             if (deviceListChanged)
@@ -274,11 +274,11 @@ namespace VocomDevices
 
         private void UpdateDeviceListThreadWorkHorse()
         {
-            while (!mUpdateTDeviceListerminate)
+            while (!mUpdateDeviceListTerminate)
             {
                 UdateDeviceList();
 
-                if (!mUpdateTDeviceListerminate)
+                if (!mUpdateDeviceListTerminate)
                     NotifyDeviceListUpdateCycleComplete();
 
                 Thread.Sleep(mDeviceListUpdateTime);
@@ -698,9 +698,9 @@ namespace VocomDevices
 
                     if (!string.IsNullOrEmpty(serialNumber))
                     {
-                        var device_new = !Devices.TryGetValue(serialNumber, out var presentDevice);
+                        var isNewDevice = !Devices.TryGetValue(serialNumber, out var presentDevice);
 
-                        if (device_new)
+                        if (isNewDevice)
                         {
                             presentDevice = new Device(serialNumber);
 
@@ -721,7 +721,7 @@ namespace VocomDevices
 
                         presentDevice.ValidTime = presentDevice.IsUSBConnection ? time + 10000L * usbValidTime : time + 10000L * wlanValidTime;
 
-                        if (device_new)
+                        if (isNewDevice)
                         {
                             Logger.Debug($"{presentDevice.SerialNumber} ADDED <{presentDevice}>");
 
