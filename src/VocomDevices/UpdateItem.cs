@@ -138,7 +138,7 @@ namespace VocomDevices
             {
                 Logger.Debug(CLASS_NAME + " UpdateProgressHandler Param: " + text);
 
-                // text is either "<argOneParsed> <argTwoParsed>" or
+                // text is either "<errorCode> <progressValue>" or
                 // text is [<Data strSelData> status=<state> progress=<progress>]
                 string[] subStrings = text.Split(new char[] { ' ', '%', '=' });
 
@@ -183,15 +183,15 @@ namespace VocomDevices
             if (subStrings.Length > 0 && !string.IsNullOrWhiteSpace(subStrings[0]))
             {
                 // The prefix is the result used for setting the according result strings for the devices.
-                string argOne = subStrings[0];
+                string errorCode = subStrings[0];
 
-                if (int.TryParse(argOne, out int argOneParsed))
+                if (int.TryParse(errorCode, out int parsedErrorCode))
                 {
-                    result = (ConfigApiResult)argOneParsed;
+                    result = (ConfigApiResult)parsedErrorCode;
                 }
                 else
                 {
-                    Logger.Warning("Unknown UpdateProgress error code <" + argOne + ">");
+                    Logger.Warning("Unknown UpdateProgress error code <" + errorCode + ">");
                 }
             }
 
@@ -206,15 +206,15 @@ namespace VocomDevices
                     {
                         if ((subStrings.Length > 2) && (!string.IsNullOrWhiteSpace(subStrings[2])))
                         {
-                            string argTwo = subStrings[2];
+                            string progressValue = subStrings[2];
 
-                            if (int.TryParse(argTwo, out int argTwoParsed))
+                            if (int.TryParse(progressValue, out int parsedProgress))
                             {
-                                progress = argTwoParsed;
+                                progress = parsedProgress;
                             }
                             else
                             {
-                                Logger.Warning("Unknown UpdateProgress value <" + argTwo + ">");
+                                Logger.Warning("Unknown UpdateProgress value <" + progressValue + ">");
                             }
 
                             // Newer SF1 versions will report 'progress' as well.

@@ -25,8 +25,8 @@ namespace VocomDevices
                 (subStrings[6] == "UpdateProgress"))
             {
                 string updatePhase = subStrings[3];
-                string argOne = subStrings[5];
-                string argTwo = subStrings[7];
+                string errorCode = subStrings[5];
+                string progressValue = subStrings[7];
 
                 if (updatePhase.Contains("UPLOAD"))
                 {
@@ -58,22 +58,22 @@ namespace VocomDevices
                     Logger.Warning("Unknown UpdateProgress operation name <" + updatePhase + ">");
                 }
 
-                if (int.TryParse(argOne, out int argOneParsed))
+                if (int.TryParse(errorCode, out int parsedErrorCode))
                 {
-                    result = (ConfigApiResult)argOneParsed;
+                    result = (ConfigApiResult)parsedErrorCode;
                 }
                 else
                 {
-                    Logger.Warning("Unknown UpdateProgress error code <" + argOne + ">");
+                    Logger.Warning("Unknown UpdateProgress error code <" + errorCode + ">");
                 }
 
-                if (int.TryParse(argTwo, out int argTwoParsed))
+                if (int.TryParse(progressValue, out int parsedProgress))
                 {
-                    progress = argTwoParsed;
+                    progress = parsedProgress;
                 }
                 else
                 {
-                    Logger.Warning("Unknown UpdateProgress value <" + argTwo + ">");
+                    Logger.Warning("Unknown UpdateProgress value <" + progressValue + ">");
                 }
             }
         }
