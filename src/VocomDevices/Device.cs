@@ -26,7 +26,7 @@ namespace VocomDevices
     /// <summary>Will be set to TRUE by the PairingView when the button 'ToPaired01' will be pressed, hold until state will be changed</summary>
     private bool isRedWpa2Checked = false;
     /// <summary>Helper to avoid unnessecary string localizations</summary>
-    private string ToolTip;
+    private string toolTip;
 
     /// <summary>All [VOCOM2] language resources</summary>
     internal static IDeviceLangResources LangResources { get; set; }
@@ -485,17 +485,17 @@ namespace VocomDevices
 
     /// <summary>Indicator for events, that shall be fired when the connection state has changed</summary>
     [ControlledBy("ConnectionType")]
-    public string ConnectionToolTip { get { ToolTip = LangResources.ToolTipDeviceConnection + " - " + ConnectionType.ToString(); return ToolTip; } }
+    public string ConnectionToolTip { get { toolTip = LangResources.ToolTipDeviceConnection + " - " + ConnectionType.ToString(); return toolTip; } }
 
     /// <summary>Indicator for events, that shall be fired when the device state has changed</summary>
     [ControlledBy("State")]
-    public string StateToolTip { get { ToolTip = LangResources.ToolTipDeviceState + " - " + State.ToString(); return ToolTip; } }
+    public string StateToolTip { get { toolTip = LangResources.ToolTipDeviceState + " - " + State.ToString(); return toolTip; } }
 
     /// <summary>Indicator for events, that shall be fired when the device pairing has changed</summary>
     [ControlledBy("IsPaired2")]
     [ControlledBy("PairingState")]
     [ControlledBy("Variant")]
-    public string PairToolTip { get { ToolTip = LangResources.PairingNotInfo; if (HasWlanInterface) ToolTip = (IsPaired2 ? LangResources.Paired : ((PairingState == PairingType.Other) ? LangResources.PairingIsOtherInfo : ToolTip)); return ToolTip; } }
+    public string PairToolTip { get { toolTip = LangResources.PairingNotInfo; if (HasWlanInterface) toolTip = (IsPaired2 ? LangResources.Paired : ((PairingState == PairingType.Other) ? LangResources.PairingIsOtherInfo : toolTip)); return toolTip; } }
 
     /// <summary>Creates a duplicate of all internal elements of a presented device to escape lazy evaluations in the data submission tool</summary>
     /// <param name="presentDevice">The source device (typical from within the device manager)</param>
