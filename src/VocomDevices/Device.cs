@@ -317,28 +317,28 @@ namespace VocomDevices
 
     /// <summary>KL30 in gui format (fx 24.7 V)</summary>
     [ControlledBy("Kl30mV")]
-    public float Kl30V { get { return ((float)Kl30mV) / 1000.0f; } }
+    public float Kl30V { get { return Kl30mV / 1000.0f; } }
 
     /// <summary>KL15 in mV of the vehicle the vocom is connected to</summary>
     public uint Kl15mV { get { return GetValue<uint>(); } set { SetValue(value); } }
 
     /// <summary>KL15 in gui format (fx 24.7 V)</summary>
     [ControlledBy("Kl15mV")]
-    public float Kl15V { get { return ((float)Kl15mV) / 1000.0f; } }
+    public float Kl15V { get { return Kl15mV / 1000.0f; } }
 
     /// <summary>OBD8 in mV (fx 14900) of the vehicle the vocom is connected to</summary>
     public uint OBD8mV { get { return GetValue<uint>(); } set { SetValue(value); } }
 
     /// <summary>OBD8 in gui format (fx 14.9 V)</summary>
     [ControlledBy("OBD8mV")]
-    public float OBD8V { get { return ((float)OBD8mV) / 1000.0f; } }
+    public float OBD8V { get { return OBD8mV / 1000.0f; } }
 
     /// <summary>DigIn3 in mV (fx 0) of the vehicle the vocom is connected to</summary>
     public uint DigIn3mV { get { return GetValue<uint>(); } set { SetValue(value); } }
 
     /// <summary>DigIn3 in gui format (fx 0 V)</summary>
     [ControlledBy("DigIn3mV")]
-    public float DigIn3V { get { return ((float)DigIn3mV) / 1000.0f; } }
+    public float DigIn3V { get { return DigIn3mV / 1000.0f; } }
 
     /// <summary>Temperature of the interface unit in degrees celcius (fx 56)</summary>
     public int Temperature { get { return GetValue<int>(); } set { SetValue(value); } }
@@ -601,8 +601,8 @@ namespace VocomDevices
       PairingState = PairingType.Unknown;
       UpdateStatusBootIsBroken = false;
       UpdateStatusAppIsBroken = false;
-      CurrentImageBoot = (byte)0;
-      CurrentImageApp = (byte)0;
+      CurrentImageBoot = 0;
+      CurrentImageApp = 0;
       PackageVersion = string.Empty;
       PackageDate = string.Empty;
       VersionBootImage = string.Empty;
@@ -804,7 +804,7 @@ namespace VocomDevices
       else if (Debug && !IsSuspendedPropertyChanged)
       {
         if (args is PropertyChangedEventArgsEx argsEx)
-          if (!logFilterList.Any(new Func<string, bool>((string filter) => args.PropertyName == filter)))
+          if (!logFilterList.Any(filter => args.PropertyName == filter))
             Logger.Debug(string.Format("{0} {1} changed: <{2}> -> <{3}>", SerialNumber, args.PropertyName, argsEx.OldValue, argsEx.NewValue), nameof(NotifyPropertyChanged));
       }
       base.NotifyPropertyChanged(args);
