@@ -17,7 +17,6 @@ using VocomInterface.Logging;
 using VocomInterface.Settings;
 
 using VocomViewModel;
-using VocomViewModel.Classes;
 
 
 namespace VocomDevices
@@ -497,7 +496,7 @@ namespace VocomDevices
             return prepareResult;
         }
 
-       public ConfigApiResult GetDeviceUpdateProgress(string SerialNumber, out VocomInterface.Data.UpdateState State, out int Progress)
+       public ConfigApiResult GetDeviceUpdateProgress(string SerialNumber, out UpdateState State, out int Progress)
        {
            return updateProgress.GetValues(SerialNumber, out State, out Progress);
        }
@@ -704,7 +703,7 @@ namespace VocomDevices
                         {
                             presentDevice = new Device(serialNumber);
 
-                            ((INotifyPropertyChangedImpl)presentDevice).SuspendPropertyChanged();
+                            presentDevice.SuspendPropertyChanged();
 
                             Devices[serialNumber] = presentDevice;
 
@@ -719,14 +718,14 @@ namespace VocomDevices
                         if (presentDevice.RebootState == Device.RebootTypeEnum.Reboot)
                             presentDevice.RebootState = Device.RebootTypeEnum.Unknown;
 
-                        presentDevice.ValidTime = presentDevice.IsUSBConnection ? time + 10000L * usbValidTime : time + 10000L * wlanValidTime;
+                        presentDevice.ValidTime = presentDevice.IsUSBConnection ? time + TimeSpan.TicksPerMillisecond * usbValidTime : time + TimeSpan.TicksPerMillisecond * wlanValidTime;
 
                         if (isNewDevice)
                         {
                             Logger.Debug($"{presentDevice.SerialNumber} ADDED <{presentDevice}>");
 
-                            ((INotifyPropertyChangedImpl)presentDevice).ClearPropertyChanged();
-                            ((INotifyPropertyChangedImpl)presentDevice).ResumePropertyChanged();
+                            presentDevice.ClearPropertyChanged();
+                            presentDevice.ResumePropertyChanged();
                         }
                     }
                 }
@@ -745,9 +744,7 @@ namespace VocomDevices
                             presentDevice.RebootState = Device.RebootTypeEnum.Reboot;
                             presentDevice.State = State.Idle;
 
-                            var d = presentDevice.IsUpdate ? timeAfterReboot : 0;
-
-                            presentDevice.ValidTime = DateTime.Now.Ticks + 10000L * (timeAfterReboot + d);
+                            presentDevice.ValidTime = DateTime.Now.Ticks + TimeSpan.TicksPerMillisecond * (timeAfterReboot + (presentDevice.IsUpdate ? timeAfterReboot : 0));
 
                             presentDevice.HysteresisState = presentDevice.State;
                             presentDevice.HysteresisTime = 0L;
@@ -778,7 +775,7 @@ namespace VocomDevices
                                 case State.UploadPackage : continue;
                                 case State.UpdatePending:
                                     presentDevice.State = presentDevice.HysteresisState;
-                                    presentDevice.HysteresisTime = DateTime.Now.Ticks + 10000L * idleHysteresisTime;
+                                    presentDevice.HysteresisTime = DateTime.Now.Ticks + TimeSpan.TicksPerMillisecond * idleHysteresisTime;
                                     continue;
                                 default                  : continue;
                             }
@@ -813,7 +810,7 @@ namespace VocomDevices
             if (presentDevice == null)
                 return result;
 
-            result = NativeDataConverter.NativeMulticast2ToDevice(deviceList[index], presentDevice, serialNumber => mDefaultItem.Mode == "AUTO" && mDefaultItem.Object == "SN" + serialNumber);
+            result = NativeDataConverter.NativeMulticast2ToDevice(deviceList[index], presentDevice, serialNumber => mDefaultItem.Mode == ChannelMappingDefines.DeviceConnectionModeAUTO && mDefaultItem.Object == "SN" + serialNumber);
 
             return result;
         }
