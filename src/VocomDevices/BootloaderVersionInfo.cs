@@ -40,15 +40,15 @@ namespace VocomDevices
         {
             using (var sr = new StreamReader(path, Encoding.Default, false))
             {
-                var x = sr.ReadToEnd();
+                var content = sr.ReadToEnd();
 
-                var idx = x.IndexOf(UBOOT);
+                var idx = content.IndexOf(UBOOT);
                 if (idx >= 0)
                 {
-                    int idx2 = x.IndexOf(")", idx);
+                    int idx2 = content.IndexOf(")", idx);
                     if (idx2 > idx)
                     {
-                        return new BootloaderVersionInfo(x.Substring(idx, idx2 - idx + 1));
+                        return new BootloaderVersionInfo(content.Substring(idx, idx2 - idx + 1));
                     }
                 }
             }

@@ -85,11 +85,11 @@ namespace VocomDevices
         /// <param name="firmwareVersionStream">Stream containing the content of the VERSION_INFO file from the firmware zip.</param>
         public FirmwareVersionInfo(Stream firmwareVersionStream)
         {
-            using (StreamReader stream = new StreamReader(firmwareVersionStream, Encoding.UTF8))
+            using (StreamReader reader = new StreamReader(firmwareVersionStream, Encoding.UTF8))
             {
-                while (!stream.EndOfStream)
+                while (!reader.EndOfStream)
                 {
-                    string[] entry = stream.ReadLine().Split('=', ':');
+                    string[] entry = reader.ReadLine().Split('=', ':');
                     if (entry.Length == 3)
                     {
                         switch (entry[0])
