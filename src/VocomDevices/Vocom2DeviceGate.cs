@@ -496,141 +496,141 @@ namespace VocomDevices
             return prepareResult;
         }
 
-       public ConfigApiResult GetDeviceUpdateProgress(string SerialNumber, out UpdateState State, out int Progress)
-       {
-           return updateProgress.GetValues(SerialNumber, out State, out Progress);
-       }
+        public ConfigApiResult GetDeviceUpdateProgress(string SerialNumber, out UpdateState State, out int Progress)
+        {
+            return updateProgress.GetValues(SerialNumber, out State, out Progress);
+        }
 
-       /// <summary>
-       /// Reboot device.
-       /// </summary>
-       public ConfigApiResult Reboot(string SerialNumber, bool fireAndForget = false)
-       {
-           if (string.IsNullOrEmpty(SerialNumber))
-               return ConfigApiResult.PublicDiscoveryItemInvalidClient;
+        /// <summary>
+        /// Reboot device.
+        /// </summary>
+        public ConfigApiResult Reboot(string SerialNumber, bool fireAndForget = false)
+        {
+            if (string.IsNullOrEmpty(SerialNumber))
+                return ConfigApiResult.PublicDiscoveryItemInvalidClient;
 
-           lock (managedDeviceListLock)
-           {
-               mDevices.TryGetValue(SerialNumber, out var device);
+            lock (managedDeviceListLock)
+            {
+                mDevices.TryGetValue(SerialNumber, out var device);
 
-               if (device == null)
-                   return ConfigApiResult.PublicDiscoveryItemInvalidClient;
+                if (device == null)
+                    return ConfigApiResult.PublicDiscoveryItemInvalidClient;
 
-               if (!fireAndForget)
-                   device.RebootState = Device.RebootTypeEnum.Instigation;
+                if (!fireAndForget)
+                    device.RebootState = Device.RebootTypeEnum.Instigation;
 
-               var result = LogResult(configApi.Reboot(device.EndPoint), $"SerialNumber: {SerialNumber}");
+                var result = LogResult(configApi.Reboot(device.EndPoint), $"SerialNumber: {SerialNumber}");
 
-               if (result != ConfigApiResult.Success)
-               {
-                   mDevices.TryGetValue(SerialNumber, out device);
+                if (result != ConfigApiResult.Success)
+                {
+                    mDevices.TryGetValue(SerialNumber, out device);
 
-                   if (device != null)
-                       device.RebootState = Device.RebootTypeEnum.Unknown;
-               }
+                    if (device != null)
+                        device.RebootState = Device.RebootTypeEnum.Unknown;
+                }
 
-               return result;
-           }
-       }
+                return result;
+            }
+        }
 
-       /// <summary>
-       /// Is in reboot.
-       /// </summary>
-       public bool IsReboot(string SerialNumber)
-       {
-           if (string.IsNullOrEmpty(SerialNumber))
-               return false;
+        /// <summary>
+        /// Is in reboot.
+        /// </summary>
+        public bool IsReboot(string SerialNumber)
+        {
+            if (string.IsNullOrEmpty(SerialNumber))
+                return false;
 
-           lock (managedDeviceListLock)
-           {
-               return mDevices.TryGetValue(SerialNumber, out var device) && device.IsReboot;
-           }
-       }
+            lock (managedDeviceListLock)
+            {
+                return mDevices.TryGetValue(SerialNumber, out var device) && device.IsReboot;
+            }
+        }
 
-       /// <summary>
-       /// Get device.
-       /// </summary>
-       public Device GetDevice(string SerialNumber)
-       {
-           if (string.IsNullOrEmpty(SerialNumber))
-               return null;
+        /// <summary>
+        /// Get device.
+        /// </summary>
+        public Device GetDevice(string SerialNumber)
+        {
+            if (string.IsNullOrEmpty(SerialNumber))
+                return null;
 
-           lock (managedDeviceListLock)
-           {
-               mDevices.TryGetValue(SerialNumber, out var device);
+            lock (managedDeviceListLock)
+            {
+                mDevices.TryGetValue(SerialNumber, out var device);
 
-               return device;
-           }
-       }
+                return device;
+            }
+        }
 
-       /// <summary>
-       /// Is device present.
-       /// </summary>
-       public bool IsDevicePresent(string SerialNumber)
-       {
-           return GetDevice(SerialNumber) != null;
-       }
+        /// <summary>
+        /// Is device present.
+        /// </summary>
+        public bool IsDevicePresent(string SerialNumber)
+        {
+            return GetDevice(SerialNumber) != null;
+        }
 
-       public int GetDeviceCount()
-       {
-           lock (managedDeviceListLock)
-           {
-               return mDevices.Count;
-           }
-       }
+        public int GetDeviceCount()
+        {
+            lock (managedDeviceListLock)
+            {
+                return mDevices.Count;
+            }
+        }
 
-       /// <summary>
-       /// Get device status.
-       /// </summary>
-       public ConfigApiResult GetDeviceStatus(Device presentDevice)
-       {
-           var result = configApi.GetDeviceStatus(presentDevice.EndPoint, out var deviceStatus);
+        /// <summary>
+        /// Get device status.
+        /// </summary>
+        public ConfigApiResult GetDeviceStatus(Device presentDevice)
+        {
+            var result = configApi.GetDeviceStatus(presentDevice.EndPoint, out var deviceStatus);
 
-           if (debugAll || result != ConfigApiResult.Success)
-               LogResult(result, $"SerialNumber: {presentDevice.SerialNumber}, DeviceStatus: <{ConvertNull(deviceStatus)}>", debug: true);
+            if (debugAll || result != ConfigApiResult.Success)
+                LogResult(result, $"SerialNumber: {presentDevice.SerialNumber}, DeviceStatus: <{ConvertNull(deviceStatus)}>", debug: true);
 
-           if (result == ConfigApiResult.Success)
-               NativeDataConverter.NativeDeviceStatusToDevice(deviceStatus, presentDevice);
+            if (result == ConfigApiResult.Success)
+                NativeDataConverter.NativeDeviceStatusToDevice(deviceStatus, presentDevice);
 
-           return result;
-       }
+            return result;
+        }
 
-       public ConfigApiResult ClearErrorMemory(string SerialNumber)
-       {
-           return LogResult(configApi.ClearErrorMemory(SerialNumberToEndPoint(SerialNumber)), $"SerialNumber: {SerialNumber}");
-       }
+        public ConfigApiResult ClearErrorMemory(string SerialNumber)
+        {
+            return LogResult(configApi.ClearErrorMemory(SerialNumberToEndPoint(SerialNumber)), $"SerialNumber: {SerialNumber}");
+        }
 
-       public ConfigApiResult SetCountryCode(string SerialNumber, string CountryCode)
-       {
-           return LogResult(configApi.SetCountryCode(SerialNumberToEndPoint(SerialNumber), CountryCode), $"SerialNumber: {SerialNumber}, CountryCode: <{CountryCode}>");
-       }
+        public ConfigApiResult SetCountryCode(string SerialNumber, string CountryCode)
+        {
+            return LogResult(configApi.SetCountryCode(SerialNumberToEndPoint(SerialNumber), CountryCode), $"SerialNumber: {SerialNumber}, CountryCode: <{CountryCode}>");
+        }
 
-       public ConfigApiResult GetCountryCode(string SerialNumber, out string CountryCode)
-       {
-           return LogResult(configApi.GetCountryCode(SerialNumberToEndPoint(SerialNumber), out CountryCode), $"SerialNumber: {SerialNumber}, CountryCode: <{ConvertNull(CountryCode)}>", debug: true);
-       }
+        public ConfigApiResult GetCountryCode(string SerialNumber, out string CountryCode)
+        {
+            return LogResult(configApi.GetCountryCode(SerialNumberToEndPoint(SerialNumber), out CountryCode), $"SerialNumber: {SerialNumber}, CountryCode: <{ConvertNull(CountryCode)}>", debug: true);
+        }
 
-       public ConfigApiResult SetDeviceTime(string SerialNumber, DateTime timestamp)
-       {
-           return LogResult(configApi.SetDeviceTime(SerialNumberToEndPoint(SerialNumber), timestamp), $"SerialNumber: {SerialNumber}, Timestamp: <{timestamp}>", debug: true);
-       }
+        public ConfigApiResult SetDeviceTime(string SerialNumber, DateTime timestamp)
+        {
+            return LogResult(configApi.SetDeviceTime(SerialNumberToEndPoint(SerialNumber), timestamp), $"SerialNumber: {SerialNumber}, Timestamp: <{timestamp}>", debug: true);
+        }
 
-       public ConfigApiResult GetAvailableWiFi(string SerialNumber, out string wifiName)
-       {
-           return LogResult(configApi.GetAvailableWiFi(SerialNumberToEndPoint(SerialNumber), out wifiName), $"SerialNumber: {SerialNumber}, WifiName: <{ConvertNull(wifiName)}>", debug: true);
-       }
+        public ConfigApiResult GetAvailableWiFi(string SerialNumber, out string wifiName)
+        {
+            return LogResult(configApi.GetAvailableWiFi(SerialNumberToEndPoint(SerialNumber), out wifiName), $"SerialNumber: {SerialNumber}, WifiName: <{ConvertNull(wifiName)}>", debug: true);
+        }
 
-       public bool SetPairingCheckDisable(bool disabled, out int errorCode)
-       {
-           return configApi.SetPairingCheckDisable(disabled, out errorCode);
-       }
+        public bool SetPairingCheckDisable(bool disabled, out int errorCode)
+        {
+            return configApi.SetPairingCheckDisable(disabled, out errorCode);
+        }
        
-       #region makeConfigApiCall
+        #region makeConfigApiCall
 
-       /// <summary>
-       /// Make temp file ConfigApi call.
-       /// </summary>
-       private ConfigApiStreamReader MakeTempFileConfigApiCall(string SerialNumber, ConfigApiStreamReader.ConfigApiDelegate configApiCall, bool allowEmpty = false, [CallerMemberName]string callerName = null)
+        /// <summary>
+        /// Make temp file ConfigApi call.
+        /// </summary>
+        private ConfigApiStreamReader MakeTempFileConfigApiCall(string SerialNumber, ConfigApiStreamReader.ConfigApiDelegate configApiCall, bool allowEmpty = false, [CallerMemberName]string callerName = null)
         {
             var reader = new ConfigApiStreamReader(SerialNumberToEndPoint(SerialNumber), configApiCall, allowEmpty: allowEmpty);
             LogResult(reader.Result, $"SerialNumber: {SerialNumber}, FileName: <{reader.FileName}>", reader.LastException, callerName: callerName);
